@@ -1773,7 +1773,7 @@ namespace ActualizacoesServerSCM
 
             try
             {
-                FileInfo f = new FileInfo(string.Format("{0}\\{1}", conf.DownloadPath, "Wsuporte.exe"));
+                FileInfo f = new FileInfo(string.Format("{0}\\{1}", conf.DownloadPath, "WSuporte.exe"));
                 string fdate = JALRIDORActualizacoes2Comon.MainMod.DateTimeToString(f.LastWriteTime);
                 if (!fdate.Equals(conf.LastSuporteUpdate))
                 {
