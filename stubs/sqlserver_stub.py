@@ -124,7 +124,7 @@ class Handler(socketserver.BaseRequestHandler):
                 return typ, first_status, b''.join(parts)
 
     def send(self, payload):
-        step, n = self.packet_size - 8, 0
+        step = self.packet_size - 8
         chunks = [payload[i:i + step] for i in range(0, len(payload), step)] or [b'']
         for i, chunk in enumerate(chunks):
             last = i == len(chunks) - 1
@@ -144,13 +144,14 @@ class Handler(socketserver.BaseRequestHandler):
                     self.send(done(DONE_ATTN))
                 elif self.db is None:
                     self.send(error(18456, 'Login failed: not logged in.', 14) + done(DONE_ERROR))
-                elif typ == BATCH:
+                else:
                     if status & (RESET | RESET_SKIPTRAN):
                         self.reset(status)
-                    self.send(self.batch(data))
-                else:
-                    what = 'RPC requests (sp_executesql, parameters)' if typ == RPC else 'TDS message type 0x%02X' % typ
-                    self.send(error(50000, 'SQL Server stand-in: %s not supported.' % what) + done(DONE_ERROR))
+                    if typ == BATCH:
+                        self.send(self.batch(data))
+                    else:
+                        what = 'RPC requests (sp_executesql, parameters)' if typ == RPC else 'TDS message type 0x%02X' % typ
+                        self.send(error(50000, 'SQL Server stand-in: %s not supported.' % what) + done(DONE_ERROR))
         except (EOFError, ConnectionError):
             pass
         finally:
@@ -210,7 +211,8 @@ class Handler(socketserver.BaseRequestHandler):
     def refresh_sysdatabases(self):
         if self.dbname.lower() != 'master':
             return
-        names = sorted(set(self.server.db_names()) | {'master'}, key=str.lower)
+        names = self.server.db_names()
+        names += [] if 'master' in map(str.lower, names) else ['master']
         self.db.execute('CREATE TEMP TABLE IF NOT EXISTS sysdatabases(name TEXT)')
         self.db.execute('DELETE FROM temp.sysdatabases')
         self.db.executemany('INSERT INTO temp.sysdatabases(name) VALUES (?)', [(n,) for n in names])
