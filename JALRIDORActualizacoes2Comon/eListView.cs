@@ -1,8 +1,8 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace JALRIDORActualizacoes2Comon
@@ -146,12 +146,27 @@ namespace JALRIDORActualizacoes2Comon
             }
         }
 
+        /// <summary>
+        /// Ordena as linhas pela coluna (as datas como datas), mantendo a ordem das iguais. Não usa
+        /// ListView.Sort, que no Mono nada faz antes de o controlo ter janela.
+        /// </summary>
         public void OrderByField(string column, SortOrder order)
         {
             int col = ColumnIndex(column);
-            ListViewItemSorter = new Comparador(col, mColunas[col].Type, order);
-            Sort();
-            ListViewItemSorter = null;
+            ColumnType type = mColunas[col].Type;
+            Comparer<ListViewItem> comparer = Comparer<ListViewItem>.Create((x, y) =>
+            {
+                ListViewItem.ListViewSubItem a = x.SubItems[col], b = y.SubItems[col];
+                int r = type == ColumnType.eData
+                    ? MainMod.drdatetime(a.Tag).CompareTo(MainMod.drdatetime(b.Tag))
+                    : string.Compare(a.Text, b.Text, StringComparison.CurrentCultureIgnoreCase);
+                return order == SortOrder.Descending ? -r : r;
+            });
+            ListViewItem[] rows = Items.Cast<ListViewItem>().OrderBy(i => i, comparer).ToArray();
+            BeginUpdate();
+            Items.Clear();
+            Items.AddRange(rows);
+            EndUpdate();
             mLastColumn = col;
             mLastOrder = order;
         }
@@ -215,30 +230,6 @@ namespace JALRIDORActualizacoes2Comon
                 return MainMod.drdatetime(value).ToString("dd-MM-yyyy HH:mm");
             }
             return value.ToString();
-        }
-
-        class Comparador : IComparer
-        {
-            readonly int mCol;
-            readonly ColumnType mType;
-            readonly SortOrder mOrder;
-
-            public Comparador(int col, ColumnType type, SortOrder order)
-            {
-                mCol = col;
-                mType = type;
-                mOrder = order;
-            }
-
-            public int Compare(object x, object y)
-            {
-                ListViewItem.ListViewSubItem a = ((ListViewItem)x).SubItems[mCol];
-                ListViewItem.ListViewSubItem b = ((ListViewItem)y).SubItems[mCol];
-                int r = mType == ColumnType.eData
-                    ? MainMod.drdatetime(a.Tag).CompareTo(MainMod.drdatetime(b.Tag))
-                    : string.Compare(a.Text, b.Text, StringComparison.CurrentCultureIgnoreCase);
-                return mOrder == SortOrder.Descending ? -r : r;
-            }
         }
     }
 }
