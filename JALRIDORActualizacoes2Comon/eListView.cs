@@ -25,6 +25,8 @@ namespace JALRIDORActualizacoes2Comon
         string mColToFit = "";
         SortOrder mLastOrder = SortOrder.None;
         int mLastColumn = -1;
+        int mCheckIndex = -1;
+        CheckState? mCheckAnswer;
 
         public eListView()
         {
@@ -179,6 +181,29 @@ namespace JALRIDORActualizacoes2Comon
                 SortOrder order = (e.Column == mLastColumn && mLastOrder == SortOrder.Ascending) ? SortOrder.Descending : SortOrder.Ascending;
                 OrderByField(mColunas[e.Column].Name, order);
             }
+        }
+
+        /// <summary>
+        /// O Mono aplica o valor pedido mesmo quando o ItemCheck muda o NewValue: guarda-se a
+        /// resposta do ItemCheck e repõe-se no ItemChecked, como no Windows.
+        /// </summary>
+        protected override void OnItemCheck(ItemCheckEventArgs ice)
+        {
+            base.OnItemCheck(ice);
+            mCheckIndex = ice.Index;
+            mCheckAnswer = ice.NewValue;
+        }
+
+        protected override void OnItemChecked(ItemCheckedEventArgs e)
+        {
+            CheckState? answer = mCheckAnswer;
+            mCheckAnswer = null;
+            if (answer.HasValue && e.Item.Index == mCheckIndex && e.Item.Checked != (answer == CheckState.Checked))
+            {
+                e.Item.Checked = answer == CheckState.Checked;
+                return;
+            }
+            base.OnItemChecked(e);
         }
 
         protected override void OnResize(EventArgs e)

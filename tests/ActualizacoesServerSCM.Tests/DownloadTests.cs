@@ -85,11 +85,8 @@ public class DownloadTests : IDisposable
             Assert.False(list.Items["WSalB.exe"].Checked || apps["wsala.exe"].DownloadApp || apps["wsalb.exe"].DownloadApp);
             Assert.True(list.Items["WPocA.exe"].Checked && apps["wpoca.exe"].DownloadApp);
 
-            // The program answers the uncheck with NewValue Checked (Mono's ListView does not apply that answer).
-            CheckState answer = CheckState.Indeterminate;
-            list.ItemCheck += (s, e) => answer = e.NewValue;
             list.Items["WSuporte.exe"].Checked = false;
-            Assert.True(answer == CheckState.Checked && apps["wsuporte.exe"].DownloadApp);
+            Assert.True(list.Items["WSuporte.exe"].Checked && apps["wsuporte.exe"].DownloadApp);
         }
     }
 
