@@ -35,7 +35,10 @@ static class Bed
         Catalog("1.0.0.0");
         StartStub("sqlserver_stub.py", $"--port {SqlPort} --data \"{SqlData}\" --login {Login} --password {Password}", SqlPort);
         StartStub("webservice_stub.py", $"--port {WebPort} --root \"{WebRoot}\"", WebPort);
-        AppDomain.CurrentDomain.ProcessExit += (s, e) => stands.ForEach(p => { try { p.Kill(); } catch { } });
+        // The tests run in an AppDomain of their own, whose unloading is the end of the run.
+        EventHandler stop = (s, e) => stands.ForEach(p => { try { p.Kill(); } catch { } });
+        AppDomain.CurrentDomain.ProcessExit += stop;
+        AppDomain.CurrentDomain.DomainUnload += stop;
     }
 
     static string Stubs()
@@ -153,6 +156,10 @@ class P {{ static void Main(string[] a) {{
         string zip = Path.Combine(WebRoot, Path.GetFileNameWithoutExtension(exe) + ".zip");
         File.Delete(zip);
         using (ZipArchive z = ZipFile.Open(zip, ZipArchiveMode.Create))
-            z.CreateEntryFromFile(exe, Path.GetFileName(exe)).LastWriteTime = stamp;
+        {
+            ZipArchiveEntry entry = z.CreateEntry(Path.GetFileName(exe));
+            entry.LastWriteTime = stamp;
+            using (Stream to = entry.Open(), from = File.OpenRead(exe)) from.CopyTo(to);
+        }
     }
 }
