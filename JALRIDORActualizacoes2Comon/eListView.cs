@@ -149,9 +149,22 @@ namespace JALRIDORActualizacoes2Comon
         public void OrderByField(string column, SortOrder order)
         {
             int col = ColumnIndex(column);
-            ListViewItemSorter = new Comparador(col, mColunas[col].Type, order);
-            Sort();
-            ListViewItemSorter = null;
+            Comparador comparador = new Comparador(col, mColunas[col].Type, order);
+            if (IsHandleCreated)
+            {
+                ListViewItemSorter = comparador;
+                Sort();
+                ListViewItemSorter = null;
+            }
+            else
+            {
+                // Sem janela, o Sort() do Mono não reordena: reordenam-se os próprios itens.
+                ListViewItem[] items = new ListViewItem[Items.Count];
+                Items.CopyTo(items, 0);
+                Array.Sort(items, comparador);
+                Items.Clear();
+                Items.AddRange(items);
+            }
             mLastColumn = col;
             mLastOrder = order;
         }
