@@ -1828,7 +1828,7 @@ namespace ActualizacoesServerSCM
 
                 if (i != e.Index)
                 {
-                    if (mAppDownload[eLvwDownloadedFiles.getColumnValue(i, "FileName", true).ToString().ToLower()].Parent.Equals(parent))
+                    if (mAppDownload[eLvwDownloadedFiles.getColumnValue(i, "FileName", true).ToString().ToLower()].Parent.ToLower().Equals(parent))
                     {
                         eLvwDownloadedFiles.Items[i].Checked = checkVal;
                     }

@@ -92,7 +92,6 @@ public class MainFormTests
         Bed.Configure();
         Ui.Reset();
         frmActualizacoesSCM f = new frmActualizacoesSCM();
-        f.Show();
         f.Bounds = new Rectangle(70, 60, 800, 600);
         Ui.Click(f, "butClose");
         Assert.True(f.IsDisposed);
