@@ -153,6 +153,11 @@ class P {{ static void Main(string[] a) {{
         string zip = Path.Combine(WebRoot, Path.GetFileNameWithoutExtension(exe) + ".zip");
         File.Delete(zip);
         using (ZipArchive z = ZipFile.Open(zip, ZipArchiveMode.Create))
-            z.CreateEntryFromFile(exe, Path.GetFileName(exe)).LastWriteTime = stamp;
+        {
+            // In Create mode an entry's time stamp can be set only before its data is written.
+            ZipArchiveEntry entry = z.CreateEntry(Path.GetFileName(exe));
+            entry.LastWriteTime = stamp;
+            using (Stream to = entry.Open(), from = File.OpenRead(exe)) from.CopyTo(to);
+        }
     }
 }

@@ -49,7 +49,9 @@ static class Ui
         seen.Add(f);
         bool box = IsMessageBox(f);
         if (box) Messages.Add(Get<string>(f, "msgbox_text"));
-        if (steps.Count > 0) steps.Dequeue()(f);
+        // Mono does not tick a timer again while its Tick runs: a step runs after it, so that a
+        // window the step opens (a dialog inside a dialog) is answered too.
+        if (steps.Count > 0) f.BeginInvoke(steps.Dequeue(), f);
         else if (box) Press(DialogResult.OK)(f);
     }
 
