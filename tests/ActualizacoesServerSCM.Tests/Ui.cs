@@ -49,7 +49,7 @@ static class Ui
         seen.Add(f);
         bool box = IsMessageBox(f);
         if (box) Messages.Add(Get<string>(f, "msgbox_text"));
-        if (steps.Count > 0) steps.Dequeue()(f);
+        if (steps.Count > 0) f.BeginInvoke(steps.Dequeue(), f);
         else if (box) Press(DialogResult.OK)(f);
     }
 
