@@ -3,7 +3,7 @@
 README start use it in place of a real SQL Server. It is a small TDS server over SQLite files,
 one file a database. Python 3 standard library only. The contract is in shared/STANDINS.md.
 
-Start:  python3 stubs/sqlserver_stub.py --port P --data DIR --login L --password W
+Start:  python3 stubs/sqlserver_stub.py --port P --data DIR --login L --password W [--exit-with-parent]
 
 It listens on 127.0.0.1:P and speaks the part of TDS 7.4 that Mono's System.Data.SqlClient uses:
   PRELOGIN   -> answered with encryption "not supported", so the login is not wrapped in TLS.
@@ -24,7 +24,7 @@ temporary table sysdatabases(name) holds the names of the DIR/*.db files (withou
 'master'; it is refilled on each login and connection reset, so files created later appear.
 SQLite's LIKE is case-insensitive for ASCII, as SQL Server's default collation is.
 """
-import argparse, os, select, socketserver, sqlite3, struct, sys
+import argparse, os, select, socketserver, sqlite3, struct, sys, threading, time
 
 PRELOGIN, LOGIN7, BATCH, RPC, ATTENTION, REPLY = 0x12, 0x10, 0x01, 0x03, 0x06, 0x04
 EOM, RESET, RESET_SKIPTRAN = 0x01, 0x08, 0x10
@@ -272,6 +272,18 @@ def log(msg):
     print('sqlserver_stub: ' + msg, file=sys.stderr, flush=True)
 
 
+def exit_with_parent():
+    """Ends this process once the process that started it is gone (a test host may be killed
+    before it can stop its stand-ins)."""
+    ppid = os.getppid()
+
+    def watch():
+        while os.getppid() == ppid:
+            time.sleep(0.5)
+        os._exit(0)
+    threading.Thread(target=watch, daemon=True).start()
+
+
 def main():
     ap = argparse.ArgumentParser(description='SQL Server stand-in: a small TDS 7.4 server over '
                                  'SQLite files (DIR/<name>.db is database <name>), on 127.0.0.1.')
@@ -279,7 +291,10 @@ def main():
     ap.add_argument('--data', required=True, metavar='DIR', help='directory of <database>.db files')
     ap.add_argument('--login', required=True, help='the only accepted SQL login (user name)')
     ap.add_argument('--password', required=True, help="that login's password")
+    ap.add_argument('--exit-with-parent', action='store_true', help='end when the starting process ends')
     args = ap.parse_args()
+    if args.exit_with_parent:
+        exit_with_parent()
     if not os.path.isdir(args.data):
         ap.error('--data %s is not a directory' % args.data)
     server = Server(args.port, os.path.abspath(args.data), args.login, args.password)

@@ -3,7 +3,7 @@
 services (which always refuse). The program's tests and the README start use it in place of
 the real servers. Python 3 standard library only. The contract is in shared/STANDINS.md.
 
-Start:  python3 stubs/webservice_stub.py --port P --root DIR
+Start:  python3 stubs/webservice_stub.py --port P --root DIR [--exit-with-parent]
 
 It runs one HTTP server on 127.0.0.1:P.
   GET  /<name>   serves DIR/<name>. Doubled slashes ("//SetupX.exe") are fine. If the path is
@@ -40,6 +40,8 @@ import json
 import os
 import struct
 import sys
+import threading
+import time
 import urllib.parse
 import zipfile
 import xml.etree.ElementTree as ET
@@ -240,13 +242,28 @@ class Handler(BaseHTTPRequestHandler):
                                            % (method, TEMPURI, method, result, method, method)))
 
 
+def exit_with_parent():
+    """Ends this process once the process that started it is gone (a test host may be killed
+    before it can stop its stand-ins)."""
+    ppid = os.getppid()
+
+    def watch():
+        while os.getppid() == ppid:
+            time.sleep(0.5)
+        os._exit(0)
+    threading.Thread(target=watch, daemon=True).start()
+
+
 def main():
     global ROOT
     ap = argparse.ArgumentParser(description="Stand-in update web service, download site and "
                                  "(always refusing) licence services on 127.0.0.1.")
     ap.add_argument("--port", type=int, required=True, help="TCP port to listen on")
     ap.add_argument("--root", required=True, help="folder with catalog.json and the files to serve")
+    ap.add_argument("--exit-with-parent", action="store_true", help="end when the starting process ends")
     args = ap.parse_args()
+    if args.exit_with_parent:
+        exit_with_parent()
     ROOT = os.path.abspath(args.root)
     server = ThreadingHTTPServer(("127.0.0.1", args.port), Handler)
     print("webservice stub on http://127.0.0.1:%d/ serving %s" % (server.server_port, ROOT), flush=True)

@@ -33,8 +33,8 @@ static class Bed
         Directory.CreateDirectory(SqlData);
         Directory.CreateDirectory(WebRoot);
         Catalog("1.0.0.0");
-        StartStub("sqlserver_stub.py", $"--port {SqlPort} --data \"{SqlData}\" --login {Login} --password {Password}", SqlPort);
-        StartStub("webservice_stub.py", $"--port {WebPort} --root \"{WebRoot}\"", WebPort);
+        StartStub("sqlserver_stub.py", $"--port {SqlPort} --data \"{SqlData}\" --login {Login} --password {Password} --exit-with-parent", SqlPort);
+        StartStub("webservice_stub.py", $"--port {WebPort} --root \"{WebRoot}\" --exit-with-parent", WebPort);
         AppDomain.CurrentDomain.ProcessExit += (s, e) => stands.ForEach(p => { try { p.Kill(); } catch { } });
     }
 
@@ -153,6 +153,10 @@ class P {{ static void Main(string[] a) {{
         string zip = Path.Combine(WebRoot, Path.GetFileNameWithoutExtension(exe) + ".zip");
         File.Delete(zip);
         using (ZipArchive z = ZipFile.Open(zip, ZipArchiveMode.Create))
-            z.CreateEntryFromFile(exe, Path.GetFileName(exe)).LastWriteTime = stamp;
+        {
+            ZipArchiveEntry e = z.CreateEntry(Path.GetFileName(exe));
+            e.LastWriteTime = stamp;
+            using (Stream s = e.Open()) using (FileStream f = File.OpenRead(exe)) f.CopyTo(s);
+        }
     }
 }
