@@ -33,8 +33,8 @@ static class Bed
         Directory.CreateDirectory(SqlData);
         Directory.CreateDirectory(WebRoot);
         Catalog("1.0.0.0");
-        StartStub("sqlserver_stub.py", $"--port {SqlPort} --data \"{SqlData}\" --login {Login} --password {Password}", SqlPort);
-        StartStub("webservice_stub.py", $"--port {WebPort} --root \"{WebRoot}\"", WebPort);
+        StartStub("sqlserver_stub.py", $"--port {SqlPort} --data \"{SqlData}\" --login {Login} --password {Password} --exit-with-parent", SqlPort);
+        StartStub("webservice_stub.py", $"--port {WebPort} --root \"{WebRoot}\" --exit-with-parent", WebPort);
         // The tests run in an AppDomain of their own, which ends with DomainUnload, not ProcessExit.
         EventHandler stop = (s, e) => stands.ForEach(p => { try { p.Kill(); } catch { } });
         AppDomain.CurrentDomain.ProcessExit += stop;
