@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Stand-in for the customer's SQL Servers (the licence servers). The program's tests and the
 README start use it in place of a real SQL Server. It is a small TDS server over SQLite files,
-one file a database. Python 3 standard library only. The contract is in shared/STANDINS.md.
+one file a database. Python 3 standard library only.
 
 Start:  python3 stubs/sqlserver_stub.py --port P --data DIR --login L --password W [--exit-with-parent]
 

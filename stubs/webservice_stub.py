@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Stand-in for the maker's update web service and download site, and for its licence
 services (which always refuse). The program's tests and the README start use it in place of
-the real servers. Python 3 standard library only. The contract is in shared/STANDINS.md.
+the real servers. Python 3 standard library only.
 
 Start:  python3 stubs/webservice_stub.py --port P --root DIR [--exit-with-parent]
 
