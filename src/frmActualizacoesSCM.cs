@@ -836,7 +836,7 @@ namespace ActualizacoesServerSCM
                             eLvwDownloadedFiles.setColumnValue(f, "Parent", parent);
                             eLvwDownloadedFiles.setItemIcon(f, img);
                         }
-                        else
+                        else if (mAppDownload.Count > 0)
                         {
                             try { File.Delete(string.Format("{0}\\{1}", conf.DownloadPath, f)); }
                             catch (Exception) { }
@@ -961,6 +961,7 @@ namespace ActualizacoesServerSCM
                 }
                 catch (Exception ex)
                 {
+                    mAppDownload.Clear();
                     eLvwListaServer.ItemCheck += new ItemCheckEventHandler(eLvwListaServer_ItemCheck);
                     Cursor.Current = Cursors.Default;
                     MessageBox.Show(string.Format("Ocorreu uma excepção ao recolher a lista das aplicações:\r\n{0}", ex.Message), "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -1759,7 +1760,8 @@ namespace ActualizacoesServerSCM
 
                 string f = string.Format("{0}/{1}.zip", conf.DownloadURL, lstfiles[i].FileNameSExt);
                 Uri fnameURL = new Uri(f);
-                mWebCl.DownloadFileAsync(fnameURL, lstfiles[i].DownloadFl, userstate);
+                // Started on the window's thread, so that the download's events are raised there.
+                this.Invoke((MethodInvoker)delegate { mWebCl.DownloadFileAsync(fnameURL, lstfiles[i].DownloadFl, userstate); });
             }
 
         }

@@ -239,7 +239,11 @@ namespace ActualizacoesServerSCM {
 
 			try {
 				conf = new ServerConfig();
-			} catch {
+			} catch(Exception ex) {
+				// Without its configuration the dialog cannot work: it says why and closes as it opens.
+				MessageBox.Show(string.Format("Ocorreu um erro ao ler as configurações:\r\n{0}", ex.Message), "Atenção:", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+				Load += delegate { Close(); };
+				return;
 			}
 
 			// Only Server is visible; Login and Password have width 0 but are still carried in the
@@ -448,11 +452,10 @@ namespace ActualizacoesServerSCM {
 		}
 
 		/// <summary>
-		/// Requires a selected item, because SelectedItems[0] is read. The constructor selects the
-		/// first item whenever the list is not empty.
+		/// Requires a selected item, because SelectedItems[0] is read; with none it does nothing.
 		/// </summary>
 		private void butDelServer_Click(object sender, EventArgs e) {
-			if (eLvwServers.Items.Count > 0) {
+			if (eLvwServers.SelectedItems.Count > 0) {
 				DialogResult r = MessageBox.Show("Eliminar o Servidor Selecionado?", "Confirme:", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
 				if (r == DialogResult.OK) {
 					// The name is recorded before the item is removed, so the Agenda row can still

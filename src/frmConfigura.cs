@@ -32,8 +32,12 @@ namespace ActualizacoesServerSCM
 
                 config = new ServerConfig();
             }
-            catch
+            catch (Exception ex)
             {
+                // Without its configuration the window cannot work: it says why and closes as it opens.
+                MessageBox.Show(string.Format("Ocorreu um erro ao ler as configurações:\r\n{0}", ex.Message), "Atenção:", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                Load += delegate { Close(); };
+                return;
             }
 
             txtDownloadURL.Text = config.DownloadURL;

@@ -105,6 +105,23 @@ public class ConfigureTests
     }
 
     [Fact]
+    public void Configure_AndAgendaSayWhyAndCloseWhenTheConfigurationCannotBeRead()
+    {
+        Bed.Configure();
+        File.WriteAllText(ServerConfig.ConfigFile, "<ServerConfig>");
+        Ui.Reset();
+        try
+        {
+            using (frmConfigura f = new frmConfigura())
+                Assert.Equal(DialogResult.Cancel, f.ShowDialog());
+            using (frmAgenda f = new frmAgenda("App1.exe", "Aplicação Um"))
+                Assert.Equal(DialogResult.Cancel, f.ShowDialog());
+        }
+        finally { File.Delete(ServerConfig.ConfigFile); }
+        Assert.Equal(2, Ui.Messages.Count(m => m.StartsWith("Ocorreu um erro ao ler as configurações:")));
+    }
+
+    [Fact]
     public void Configure_SuporteButtonClearsTheLastSupportUpdateOnGravar()
     {
         ServerConfig conf = Bed.Configure();

@@ -5,6 +5,8 @@ using System.Data.SQLite;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Threading;
 using System.Windows.Forms;
 using ActualizacoesServerSCM;
 using JALRIDORActualizacoes2Comon;
@@ -61,6 +63,7 @@ public class DownloadTests : IDisposable
     static void Download(Form f, Action<Form> offer)
     {
         int before = Ui.Messages.Count;
+        f.Show();   // downloads start from the shown window
         Ui.Expect(offer);
         Ui.Click(f, "butDownload");
         Assert.True(Ui.Wait(() => Ui.Messages.Count > before, 60000), "no support update offered");
@@ -93,12 +96,14 @@ public class DownloadTests : IDisposable
     [Fact]
     public void ListVersions_LicenceServerRefusingLoginSaysSoAndListsNothing()
     {
-        Prepare("errada");
+        string waiting = Path.Combine(Prepare("errada"), Files[0]);
+        File.Copy(Exe(0), waiting);
         using (frmActualizacoesSCM f = new frmActualizacoesSCM())
         {
             Assert.StartsWith("Ocorreu uma excepção ao recolher a lista das aplicações", Assert.Single(Ui.Messages));
             Assert.Empty(Ui.Get<eListView>(f, "eLvwListaServer").Items);
         }
+        Assert.True(File.Exists(waiting));   // a list that failed to load deletes nothing
     }
 
     [Fact]
@@ -108,7 +113,12 @@ public class DownloadTests : IDisposable
         using (frmActualizacoesSCM f = new frmActualizacoesSCM())
         {
             Ui.Get<eListView>(f, "eLvwListaServer").Items["WSolo.exe"].Checked = false;
+            int window = Thread.CurrentThread.ManagedThreadId, elsewhere = 0;
+            WebClient web = Ui.Get<WebClient>(f, "mWebCl");
+            web.DownloadProgressChanged += (s, e) => { if (Thread.CurrentThread.ManagedThreadId != window) Interlocked.Increment(ref elsewhere); };
+            web.DownloadFileCompleted += (s, e) => { if (Thread.CurrentThread.ManagedThreadId != window) Interlocked.Increment(ref elsewhere); };
             Download(f, Ui.Ok);
+            Assert.Equal(0, elsewhere);   // the download's events are handled on the window's thread
 
             Assert.Equal(new object[] { "antiga", "antiga" }, new[] { Licence("EuroUpdates"), Licence("VerbaTeste") });
             for (int i = 0; i < 5; i++)

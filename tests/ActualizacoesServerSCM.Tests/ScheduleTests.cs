@@ -132,6 +132,7 @@ public class ScheduleTests
             + Insert("z", Enc, day + "T08:00", "Outra.exe", 1));
         string shown = null, shownPwd = null;
         bool stays = false;
+        Exception again = null;
         Ui.Reset();
         Ui.Expect(agenda =>
         {
@@ -142,6 +143,7 @@ public class ScheduleTests
             Ui.Click(agenda, "butAltServer");
             list.setSelectedItem(Bed.SqlServer);
             Ui.Click(agenda, "butDelServer");
+            again = Record.Exception(() => Ui.Click(agenda, "butDelServer"));   // none is selected now
             Ui.Click(agenda, "butGravar");
         }, ins =>
         {
@@ -159,6 +161,8 @@ public class ScheduleTests
         Assert.True(stays);
         Assert.StartsWith("Não foi possível estabelecer uma ligação ao servidor indicado!", Ui.Messages[0]);
         Assert.Equal("Eliminar o Servidor Selecionado?", Ui.Messages[1]);
+        Assert.Null(again);
+        Assert.Equal(2, Ui.Messages.Count);
         Assert.Equal(new[] { Row(local, day + "T10:30", 0, 0), $"z|sa|{Enc}|{day}T08:00|Outra.exe|1|0" }, Agenda());
     }
 
