@@ -89,7 +89,7 @@ namespace ActualizacoesServerSCM
             eLvwDownloadedFiles.AppendColumn("Parent", "", 0, HorizontalAlignment.Left, JALRIDORActualizacoes2Comon.ColumnType.eTexto, 0, "");
             eLvwDownloadedFiles.ItemCheck += new ItemCheckEventHandler(eLvwDownloadedFiles_ItemCheck);
             eLvwDownloadedFiles.ColToFit = "FileDesc";
-            eLvwListaServer.EnableInverte = false;
+            eLvwDownloadedFiles.EnableInverte = false;
 
             eLvwClientFiles.HideSelection = false;
 
@@ -99,7 +99,7 @@ namespace ActualizacoesServerSCM
             eLvwClientFiles.AppendColumn("FileDate", "Data", 120, HorizontalAlignment.Center, JALRIDORActualizacoes2Comon.ColumnType.eData, 0, "");
             eLvwClientFiles.AppendColumn("Parent", "", 0, HorizontalAlignment.Left, JALRIDORActualizacoes2Comon.ColumnType.eTexto, 0, "");
             eLvwClientFiles.ColToFit = "FileDesc";
-            eLvwListaServer.EnableInverte = false;
+            eLvwClientFiles.EnableInverte = false;
 
             ActConfigura();
 
@@ -125,7 +125,7 @@ namespace ActualizacoesServerSCM
                 if (dtversions.Rows.Count > 0)
                 {
                     string newVer = dtversions.Rows[0]["ServiceVersion"].ToString();
-                    if (newVer.CompareTo(mCurrentVersion) > 0)
+                    if (new Version(newVer).CompareTo(new Version(mCurrentVersion)) > 0)
                     {
                         butServerUpdate.BackColor = Color.Salmon;
                         DialogResult rslt = MessageBox.Show("Foi detetada uma nova versão do serviço!\r\nPretende atualizar?", "Nova versão do Serviço de Atualização encontrada", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
@@ -160,6 +160,7 @@ namespace ActualizacoesServerSCM
 
                 if (parent.Trim().Length == 0)
                 {
+                    eLvwClientFiles.ItemCheck += new ItemCheckEventHandler(eLvwClientFiles_ItemCheck);
                     return;
                 }
 
@@ -229,12 +230,20 @@ namespace ActualizacoesServerSCM
             if (existsService)
             {
                 srvController.Stop();
-                while (srvController.Status != System.ServiceProcess.ServiceControllerStatus.Stopped)
+                DateTime timeInicio = DateTime.Now;
+                while (srvController.Status != System.ServiceProcess.ServiceControllerStatus.Stopped && (DateTime.Now - timeInicio).TotalSeconds <= 30)
                 {
                     Application.DoEvents();
                     srvController.Refresh();
                 }
-                srvController.Start();
+                if (srvController.Status == System.ServiceProcess.ServiceControllerStatus.Stopped)
+                {
+                    srvController.Start();
+                }
+                else
+                {
+                    MessageBox.Show("Não foi possível parar o serviço de atualizações!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
             }
 
             tmrService.Start();
@@ -658,6 +667,8 @@ namespace ActualizacoesServerSCM
                         if (calc.TotalSeconds > 30)
                         {
                             MessageBox.Show("Não foi possível parar o serviço de atualizações!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            cmd.Dispose();
+                            conn.Dispose();
                             return;
                         }
                     }

@@ -308,7 +308,9 @@ namespace ActualizacoesServerSCM {
 				}
 				sdr.Close(); sdr.Dispose();
 				conn.Close(); conn.Dispose();
-			} catch {}
+			} catch(Exception ex) {
+				MessageBox.Show(string.Format("Ocorreu um erro ao ler a agenda:\r\n{0}", ex.Message), "Atenção:", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+			}
 			conn.Dispose();
 
 			if (eLvwServers.Items.Count > 0)
@@ -389,6 +391,7 @@ namespace ActualizacoesServerSCM {
 
 				SQLiteCommand cmd = new SQLiteCommand();
 				cmd.Connection = conn;
+				cmd.Transaction = conn.BeginTransaction();
 				// The parameters are created once and reused by every statement below. DateExec is
 				// the same for all servers and is stored as yyyy-MM-ddTHH:mm text.
 				cmd.Parameters.Add("@AppCall", DbType.String).Value = mParentApp;
@@ -426,8 +429,10 @@ namespace ActualizacoesServerSCM {
 					cmd.ExecuteNonQuery();
 				}
 
+				cmd.Transaction.Commit();
 				conn.Close(); conn.Dispose();
 			} catch(Exception ex) {
+				conn.Dispose();
 				MessageBox.Show(string.Format("Ocorreu um erro ao tentar gravar as configurações:\r\n{0}", ex.Message), "Atenção:", MessageBoxButtons.OK, MessageBoxIcon.Stop);
 				return;
 			}
