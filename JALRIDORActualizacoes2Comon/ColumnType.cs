@@ -6,8 +6,6 @@ namespace JALRIDORActualizacoes2Comon
     public enum ColumnType
     {
         eTexto = 0,
-        String = eTexto,
-        TextType = eTexto,
         eData = 1
     }
 }

@@ -248,9 +248,9 @@ namespace ActualizacoesServerSCM {
 
 			// Only Server is visible; Login and Password have width 0 but are still carried in the
 			// list so Gravar can save them.
-			eLvwServers.AppendColumn("Server", "Servidor", 250, HorizontalAlignment.Left, ColumnType.TextType, 0, "", true);
-			eLvwServers.AppendColumn("Login", "Login", 0, HorizontalAlignment.Left, ColumnType.TextType, 0, "");
-			eLvwServers.AppendColumn("Password", "Pwd", 0, HorizontalAlignment.Left, ColumnType.TextType, 0, "");
+			eLvwServers.AppendColumn("Server", "Servidor", 250, HorizontalAlignment.Left, ColumnType.eTexto, 0, "", true);
+			eLvwServers.AppendColumn("Login", "Login", 0, HorizontalAlignment.Left, ColumnType.eTexto, 0, "");
+			eLvwServers.AppendColumn("Password", "Pwd", 0, HorizontalAlignment.Left, ColumnType.eTexto, 0, "");
 
 			// Configured servers are loaded first and left unchecked, and the Password column
 			// holds their EncriptedPassword value.

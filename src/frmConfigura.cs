@@ -15,17 +15,17 @@ namespace ActualizacoesServerSCM
         {
             InitializeComponent();
             eLvwServers.AppendColumn("Server", "SQL Server", 470,
-             HorizontalAlignment.Left, ColumnType.String, 0, "");
+             HorizontalAlignment.Left, ColumnType.eTexto, 0, "");
 
             eLvwServers.AppendColumn("Login", "Login", 80,
-            HorizontalAlignment.Left, ColumnType.String, 0, "");
+            HorizontalAlignment.Left, ColumnType.eTexto, 0, "");
 
             eLvwServers.AppendColumn("Password", "Password", 0,
-           HorizontalAlignment.Left, ColumnType.String, 0, "");
+           HorizontalAlignment.Left, ColumnType.eTexto, 0, "");
 
 
             eLvwServers.AppendColumn("Database", "Base Dados", 0,
-          HorizontalAlignment.Left, ColumnType.String, 0, "");
+          HorizontalAlignment.Left, ColumnType.eTexto, 0, "");
          
 
             try{
