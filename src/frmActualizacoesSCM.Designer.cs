@@ -214,7 +214,7 @@ namespace ActualizacoesServerSCM
             this.butWaitFiles_Delete.Text = "&Eliminar";
             this.butWaitFiles_Delete.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.butWaitFiles_Delete.UseVisualStyleBackColor = true;
-            this.butWaitFiles_Delete.Click += new System.EventHandler(this.butbutWaitFiles_Delete_Click);
+            this.butWaitFiles_Delete.Click += new System.EventHandler(this.butWaitFiles_Delete_Click);
             // 
             // butWaitFiles_Refresh
             // 
@@ -228,7 +228,7 @@ namespace ActualizacoesServerSCM
             this.butWaitFiles_Refresh.Text = "&Atualizar";
             this.butWaitFiles_Refresh.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.butWaitFiles_Refresh.UseVisualStyleBackColor = true;
-            this.butWaitFiles_Refresh.Click += new System.EventHandler(this.butbutWaitFiles_Refresh_Click);
+            this.butWaitFiles_Refresh.Click += new System.EventHandler(this.butWaitFiles_Refresh_Click);
             // 
             // butWaitFiles_Disp
             // 
@@ -242,7 +242,7 @@ namespace ActualizacoesServerSCM
             this.butWaitFiles_Disp.Text = "&Disponibilizar";
             this.butWaitFiles_Disp.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.butWaitFiles_Disp.UseVisualStyleBackColor = true;
-            this.butWaitFiles_Disp.Click += new System.EventHandler(this.butbutWaitFiles_Disp_Click);
+            this.butWaitFiles_Disp.Click += new System.EventHandler(this.butWaitFiles_Disp_Click);
             // 
             // eLvwDownloadedFiles
             // 

@@ -26,7 +26,7 @@ namespace ActualizacoesServerSCM
         string mlistaFilesIgnore = "";
         WebClient mWebCl = null;
         bool mUnzipping = false;
-        string mCurrendDownloadFile = "";
+        string mCurrentDownloadFile = "";
 
         int totFilesToDownload = 0;
         int totFilesDownloaded = 0;
@@ -404,7 +404,7 @@ namespace ActualizacoesServerSCM
             RefreshClientFiles();
         }
 
-        private void butbutWaitFiles_Disp_Click(object sender, EventArgs e)
+        private void butWaitFiles_Disp_Click(object sender, EventArgs e)
         {
             if (eLvwDownloadedFiles.Items.Count > 0)
             {
@@ -436,13 +436,13 @@ namespace ActualizacoesServerSCM
         }
 
 
-        private void butbutWaitFiles_Refresh_Click(object sender, EventArgs e)
+        private void butWaitFiles_Refresh_Click(object sender, EventArgs e)
         {
             RefreshDownloadedFiles();
             eLvwDownloadedFiles.Focus();
         }
 
-        private void butbutWaitFiles_Delete_Click(object sender, EventArgs e)
+        private void butWaitFiles_Delete_Click(object sender, EventArgs e)
         {
             if (eLvwDownloadedFiles.Items.Count > 0)
             {
@@ -515,17 +515,17 @@ namespace ActualizacoesServerSCM
 
         private void mnuWaitFiles_Disponibiliza_Click(object sender, EventArgs e)
         {
-            butbutWaitFiles_Disp_Click(null, null);
+            butWaitFiles_Disp_Click(null, null);
         }
 
         private void mnuWaitFiles_Refresh_Click(object sender, EventArgs e)
         {
-            butbutWaitFiles_Refresh_Click(null, null);
+            butWaitFiles_Refresh_Click(null, null);
         }
 
         private void mnuWaitFiles_Delete_Click(object sender, EventArgs e)
         {
-            butbutWaitFiles_Delete_Click(null, null);
+            butWaitFiles_Delete_Click(null, null);
         }
 
         private void mnuWaitFiles_ActDB_Click(object sender, EventArgs e)
@@ -674,8 +674,8 @@ namespace ActualizacoesServerSCM
                     }
                     
 
-                    bool fl1 = false;
-                    bool fl2 = false;
+                    bool suporteDisponibilizado = false;
+                    bool actualizacoesDisponibilizado = false;
 
                     cmd.CommandText = "Select Server, Login, AppCall, Password, LastImagensOficiais, LastIRS from Agenda Where DateExec <= @DateTimeBegin and Enabled=1 and IfNull(Completed,0)=0 ";
                     SQLiteDataReader rd = cmd.ExecuteReader();
@@ -689,16 +689,16 @@ namespace ActualizacoesServerSCM
                         if (File.Exists(appPath))
                         {
 
-                            if (!fl1)
+                            if (!suporteDisponibilizado)
                             {
                                 DisponibilizaFicheiro("WSuporte.exe");
-                                fl1 = true;
+                                suporteDisponibilizado = true;
                             }
 
-                            if (!fl2)
+                            if (!actualizacoesDisponibilizado)
                             {
                                 DisponibilizaFicheiro("JalridorWActualizacoes.exe");
-                                fl2 = true;
+                                actualizacoesDisponibilizado = true;
                             }
 
                             DisponibilizaFicheiro(rd["AppCall"].ToString());
@@ -1749,7 +1749,7 @@ namespace ActualizacoesServerSCM
             List<DownloadFile> lstfiles = (List<DownloadFile>)e.Argument;
             for (int i = 0; i < lstfiles.Count; i++)
             {
-                mCurrendDownloadFile = lstfiles[i].FileName;
+                mCurrentDownloadFile = lstfiles[i].FileName;
 
                 double pct = (((double)(i + 1) / (double)lstfiles.Count) * 100);
                 backDownload.ReportProgress((int)pct, lstfiles[i].FileName);
