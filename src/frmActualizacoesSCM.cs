@@ -164,7 +164,6 @@ namespace ActualizacoesServerSCM
                     return;
                 }
 
-                ListViewItem item = eLvwClientFiles.Items[e.Index];
                 bool checkVal = (e.NewValue == CheckState.Checked);
                 for (int i = 0; i < eLvwClientFiles.Items.Count; i++)
                 {
@@ -481,7 +480,7 @@ namespace ActualizacoesServerSCM
 
             if (eLvwDownloadedFiles.Items.Count == 0)
             {
-                MessageBox.Show(string.Format("Não tem registos para efectuar esta operação"), "Ocorreu uma excepção", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show("Não tem registos para efectuar esta operação", "Ocorreu uma excepção", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             else
             {
@@ -646,8 +645,7 @@ namespace ActualizacoesServerSCM
                 cmd.Parameters.Add("@DateTimeBegin", DbType.String).Value = dt;
                 cmd.CommandText = "Select Count(NumRegisto) as Contagem from Agenda Where DateExec <= @DateTimeBegin and Enabled=1 and IfNull(Completed,0)=0 ";
 
-                int contag = 0;
-                contag = JALRIDORActualizacoes2Comon.MainMod.drint(cmd.ExecuteScalar());
+                int contag = JALRIDORActualizacoes2Comon.MainMod.drint(cmd.ExecuteScalar());
 
                 if (contag > 0)
                 {
@@ -730,13 +728,12 @@ namespace ActualizacoesServerSCM
                             try
                             { 
                                 FileVersionInfo fv = System.Diagnostics.FileVersionInfo.GetVersionInfo(appPath);
-                                string PN = fv.ProductName;
                                 string[] split = fv.ProductName.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
                                 if (split.Length > 0)
                                 {
                                     if (split[0].Length == 3)
                                     {
-                                        ActualizaIMG(rd["AppCall"].ToString(), split[0].ToString(), rd["Server"].ToString(), rd["Login"].ToString(), JALRIDORActualizacoes2Comon.MainMod.BlowfishDecrypt(rd["Password"].ToString(), JALRIDORActualizacoes2Comon.MainMod.benc), 0, ref appUpdate);
+                                        ActualizaIMG(rd["AppCall"].ToString(), split[0], rd["Server"].ToString(), rd["Login"].ToString(), JALRIDORActualizacoes2Comon.MainMod.BlowfishDecrypt(rd["Password"].ToString(), JALRIDORActualizacoes2Comon.MainMod.benc), 0, ref appUpdate);
                                     }
                                 }
                             }
@@ -862,10 +859,9 @@ namespace ActualizacoesServerSCM
 
             foreach (JALRIDORActualizacoes2Comon.ConfigServer thisConf in conf.Servers)
             {
-                List<string> LicIds;
                 try
                 {
-                    LicIds = JALRIDORActualizacoes2Comon.MainMod.GetLicID(thisConf.Server, thisConf.Login, thisConf.Password, thisConf.Database);
+                    JALRIDORActualizacoes2Comon.MainMod.GetLicID(thisConf.Server, thisConf.Login, thisConf.Password, thisConf.Database);
                 }
                 catch { }
             }
@@ -957,7 +953,6 @@ namespace ActualizacoesServerSCM
                         DataTable dtApps = listaApps.Tables[0];
                         foreach (DataRow rw in dtApps.Rows)
                         {
-                            string z = rw["filename"].ToString();
                             if (!ContainsKeyUpperLower(rw["filename"].ToString()))
                             {
                                 byte[] tempImg = (byte[])rw["fileicon"];
@@ -1038,7 +1033,6 @@ namespace ActualizacoesServerSCM
 
                 eLvwListaServer.ItemCheck -= new ItemCheckEventHandler(eLvwListaServer_ItemCheck);
                 fl = true;
-                ListViewItem item = eLvwListaServer.Items[e.Index];
                 bool checkVal = (e.NewValue == CheckState.Checked);
                 mAppDownload[filename.ToLower()].DownloadApp = checkVal;
                 for (int i = 0; i < eLvwListaServer.Items.Count; i++)
@@ -1160,8 +1154,7 @@ namespace ActualizacoesServerSCM
                             cmd2.Connection = conn3;
                             cmd2.CommandText = "Select LicGUID from Licenca";
 
-                            string licid = "";
-                            licid = cmd2.ExecuteScalar().ToString();
+                            string licid = cmd2.ExecuteScalar().ToString();
 
                             foreach (string LicID in LicIds)
                             {
@@ -1260,7 +1253,7 @@ namespace ActualizacoesServerSCM
             {
                 eLvwListaServer.setSelectedItem(app.FileName);
                 bool download = app.DownloadApp;
-                DateTime dataServer = JALRIDORActualizacoes2Comon.MainMod.drdatetime((object)app.FileDateTime);
+                DateTime dataServer = JALRIDORActualizacoes2Comon.MainMod.drdatetime(app.FileDateTime);
 
                 bool isImagensIrs = false;
                 FileInfo finfo = null;
@@ -1295,7 +1288,7 @@ namespace ActualizacoesServerSCM
 
                     if (isImagensIrs)
                     {
-                        DirectoryInfo dtmp = new DirectoryInfo(string.Format("{0}", conf.DownloadPath));
+                        DirectoryInfo dtmp = new DirectoryInfo(conf.DownloadPath);
                         foreach (FileInfo f in dtmp.GetFiles(string.Format("{0}*.*", app.FileName.Substring(0, app.FileName.Length - 4))))
                         {
                             f.Delete();
@@ -1394,12 +1387,9 @@ namespace ActualizacoesServerSCM
 
             string param = string.Format(iss, server, winauth, login, password);
 
-            DirectoryInfo dirinfo = new DirectoryInfo(string.Format("{0}", conf.DownloadPath));
+            DirectoryInfo dirinfo = new DirectoryInfo(conf.DownloadPath);
             foreach (FileInfo f in dirinfo.GetFiles("irs*.zip"))
             {
-                string fname = Path.GetFileNameWithoutExtension(f.Name);
-
-
                 DateTime lastW = f.LastWriteTime.ToUniversalTime();
 
                 TimeSpan diff = lastW - app.LastIRS.ToUniversalTime();
@@ -1438,12 +1428,9 @@ namespace ActualizacoesServerSCM
 
             string param = string.Format(iss, server, winauth, login, password);
 
-            DirectoryInfo dirinfo = new DirectoryInfo(string.Format("{0}", conf.DownloadPath));
+            DirectoryInfo dirinfo = new DirectoryInfo(conf.DownloadPath);
             foreach (FileInfo f in dirinfo.GetFiles(string.Format("imagensoficiais{0}*.zip", appId)))
             {
-                string fname = Path.GetFileNameWithoutExtension(f.Name);
-
-
                 DateTime lastW = f.LastWriteTime.ToUniversalTime();
 
                 TimeSpan diff = lastW - app.LastImgOfic.ToUniversalTime();
@@ -1482,8 +1469,6 @@ namespace ActualizacoesServerSCM
             {
                 string FileNameExe = Path.GetFileNameWithoutExtension(FilePath);
 
-                string tempFlPath = string.Format("{0}\\temp", conf.DownloadPath);
-
                 CreateTempDotNetFile(FilePath);
 
                 FilePath = string.Format("{0}\\temp\\{1}.exe", conf.DownloadPath, FileNameExe);
@@ -1507,7 +1492,6 @@ namespace ActualizacoesServerSCM
             }
             catch { }
             string fndest = string.Format("{0}\\temp\\{1}", conf.DownloadPath, Path.GetFileName(filename));
-            FileVersionInfo fv = System.Diagnostics.FileVersionInfo.GetVersionInfo(filename);
             string appId = GetAppIDFromFile(filename);
             string filemask = string.Format("Assembly{0}????_??_??_??_??.zip", appId);
 
@@ -1590,7 +1574,7 @@ namespace ActualizacoesServerSCM
                 List<string> userstate = (List<string>)e.UserState;
                 fname = userstate[0];
                 string fl = userstate[1];
-                DateTime fdate = JALRIDORActualizacoes2Comon.MainMod.drdatetime((object)userstate[2]);
+                DateTime fdate = JALRIDORActualizacoes2Comon.MainMod.drdatetime(userstate[2]);
 
                 if (Path.GetExtension(fname).ToLower() != Path.GetExtension(fl).ToLower())
                 {
@@ -1731,10 +1715,7 @@ namespace ActualizacoesServerSCM
             {
                 pgTotal.Value = e.ProgressPercentage;
             }
-            catch (Exception ex)
-            {
-                string msg = ex.Message;
-            }
+            catch { }
             pgTotal.Refresh();
 
             string file = e.UserState.ToString();
@@ -1834,7 +1815,6 @@ namespace ActualizacoesServerSCM
 
             eLvwDownloadedFiles.ItemCheck -= new ItemCheckEventHandler(eLvwDownloadedFiles_ItemCheck);
 
-            ListViewItem item = eLvwDownloadedFiles.Items[e.Index];
             bool checkVal = (e.NewValue == CheckState.Checked);
             for (int i = 0; i < eLvwDownloadedFiles.Items.Count; i++)
             {

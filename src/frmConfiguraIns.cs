@@ -183,10 +183,10 @@ namespace ActualizacoesServerSCM {
 		private void butGravar_Click(object sender, EventArgs e) {
 			SqlConnection Conn;
 			if (txtServer.Text.Trim().Length == 0) {
-				MessageBox.Show(string.Format("Tem que indicar o SQL Server!"), "Atenção;", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				MessageBox.Show("Tem que indicar o SQL Server!", "Atenção;", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				txtServer.Focus();
 			} else if (txtLogin.Text.Trim().Length == 0) {
-				MessageBox.Show(string.Format("Tem que indicar o SQL Login!"), "Atenção;", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				MessageBox.Show("Tem que indicar o SQL Login!", "Atenção;", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				txtLogin.Focus();
 			} else {
 				// The values are written before the connection test, so they stay in the object
