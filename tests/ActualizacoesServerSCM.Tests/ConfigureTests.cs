@@ -7,7 +7,7 @@ using ActualizacoesServerSCM;
 using JALRIDORActualizacoes2Comon;
 using Xunit;
 
-/// <summary>J2 configure, MainMod.GetLicID, and the library's rules the forms rest on.</summary>
+/// <summary>Configuring, MainMod.GetLicID, and the library's rules the forms rest on.</summary>
 public class ConfigureTests
 {
     /// <summary>A step for frmConfiguraIns: types server, login and password and presses Ok.</summary>

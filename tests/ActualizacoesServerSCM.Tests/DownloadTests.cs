@@ -13,7 +13,7 @@ using JALRIDORActualizacoes2Comon;
 using Xunit;
 
 /// <summary>
-/// J3 list versions to download, J4 download: licence LIC1 in EuroUpdates and VERBA1 (WSolo's) in a
+/// Listing the versions to download and downloading them: licence LIC1 in EuroUpdates and VERBA1 (WSolo's) in a
 /// Verba database of the SQL stand-in; groups WSAL and WPOC, WSuporte, WSolo and irs.zip alone.
 /// </summary>
 public class DownloadTests : IDisposable

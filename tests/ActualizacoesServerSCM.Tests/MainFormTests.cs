@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using ActualizacoesServerSCM;
 using Xunit;
 
-/// <summary>J1 start, J12 service control, J14 close: the main window as Program.Main opens it.</summary>
+/// <summary>Start, service control and close: the main window as Program.Main opens it.</summary>
 public class MainFormTests
 {
     static SettingsBase Settings() => (SettingsBase)typeof(frmActualizacoesSCM).Assembly

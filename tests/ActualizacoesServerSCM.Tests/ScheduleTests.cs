@@ -10,7 +10,7 @@ using ActualizacoesServerSCM;
 using JALRIDORActualizacoes2Comon;
 using Xunit;
 
-/// <summary>J8 schedule a database update (frmAgenda, frmAgendaIns) and J9 run the due ones (tmrActDB).</summary>
+/// <summary>Scheduling a database update (frmAgenda, frmAgendaIns) and running the due ones (tmrActDB).</summary>
 public class ScheduleTests
 {
     static readonly string Enc = MainMod.BlowfishEncrypt(Bed.Password, MainMod.benc);

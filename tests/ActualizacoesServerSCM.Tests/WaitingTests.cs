@@ -9,8 +9,8 @@ using JALRIDORActualizacoes2Comon;
 using Xunit;
 
 /// <summary>
-/// J5 waiting versions, J6 make available, J7 delete waiting, J10 available versions,
-/// J11 delete available, J13 update the updates server.
+/// The waiting versions (listing, making available, deleting), the available versions (listing,
+/// deleting), and updating the updates server.
 /// </summary>
 public class WaitingTests
 {
